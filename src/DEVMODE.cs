@@ -3,6 +3,20 @@ using System.Runtime.InteropServices;
 
 namespace IXVEVO.Vision.HW.Cntrl.Video
 {
+    public struct POINTL
+    {
+        public Int32 x;
+        public Int32 y;
+    }
+
+    public struct DEVMODESmall
+    {
+        public Int32 dmPelsWidth;
+        public Int32 dmPelsHeight;
+        public Int32 dmBitsPerPel;
+        public Int32 dmDisplayFrequency;
+    }
+
     public struct DEVMODE
     {
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.InteropServices;
 
 
 namespace IXVEVO.Vision.HW.Cntrl.Video
@@ -54,4 +56,55 @@ namespace IXVEVO.Vision.HW.Cntrl.Video
         Monitor_HW_Revision = 0x9E00,
         Monitor_Touch_FW_Version = 0x9F00
     };
+
+    public static class VCPEngine
+    {
+        #region monitor configuration API
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+        struct PHYSICAL_MONITOR
+        {
+            public IntPtr hPhysicalMonitor;
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 128)] public String szPhysicalMonitorDescription;
+        }
+
+        [DllImport("dxva2.dll", SetLastError = true)]
+        static extern Boolean GetNumberOfPhysicalMonitorsFromHMONITOR(IntPtr hMonitor, out UInt32 pdwNumberOfPhysicalMonitors);
+
+        [DllImport("dxva2.dll", SetLastError = true)]
+        static extern Boolean GetPhysicalMonitorsFromHMONITOR(IntPtr hMonitor, UInt32 dwPhysicalMonitorArraySize, [Out] PHYSICAL_MONITOR[] pPhysicalMonitorArray);
+
+        [DllImport("dxva2.dll")]
+        static extern Boolean DestroyPhysicalMonitors(UInt32 dwPhysicalMonitorArraySize, PHYSICAL_MONITOR[] pPhysicalMonitorArray);
+
+        [DllImport("dxva2.dll")]
+        static extern Boolean GetVCPFeatureAndVCPFeatureReply(IntPtr hMonitor, Byte bVCPCode, out LPMC_VCP_CODE_TYPE pvct, out UInt32 pdwCurrentValue, out UInt32 pdwMaximumValue);
+        #endregion monitor configuration API
+
+        public static (bool operationResult, string operationStatus) GetVCPMonitorsInfo(IntPtr deviceHandle, out IEnumerable<IDictionary<VCPMonitorInfoSubCodeEn, string>> vCPMonitorsInfo)
+        {
+            var monitorsInfo = new List<IDictionary<VCPMonitorInfoSubCodeEn, string>>();
+            vCPMonitorsInfo = monitorsInfo;
+            PHYSICAL_MONITOR[] physicalMonitors = null;
+            if (!GetNumberOfPhysicalMonitorsFromHMONITOR(deviceHandle, out UInt32 count)
+                || !GetPhysicalMonitorsFromHMONITOR(deviceHandle, count, physicalMonitors = new PHYSICAL_MONITOR[count]))
+            {
+                return (false, Error.GetMessage());
+            }
+
+            foreach (PHYSICAL_MONITOR physicalMonitor in physicalMonitors)
+            {
+                var monitorInfo = new Dictionary<VCPMonitorInfoSubCodeEn, string>();
+                foreach (VCPMonitorInfoSubCodeEn subCode in Enum.GetValues<VCPMonitorInfoSubCodeEn>())
+                {
+                    if (GetVCPFeatureAndVCPFeatureReply(physicalMonitor.hPhysicalMonitor, (Byte)((UInt32)subCode >> 8), out LPMC_VCP_CODE_TYPE codeType, out UInt32 currentValue, out UInt32 maximumValue))
+                    {
+                        monitorInfo[subCode] = currentValue.ToString();
+                    }
+                }
+                monitorsInfo.Add(monitorInfo);
+            }
+            DestroyPhysicalMonitors(count, physicalMonitors);
+            return (true, "Succeeded");
+        }
+    }
 }

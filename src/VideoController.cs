@@ -121,7 +121,7 @@ namespace IXVEVO.Vision.HW.Cntrl.Video
                     deviceAPIPropertiesList = ParseWMIData(currentPropertiesList);
                 }
             }
-            return deviceAPIPropertiesList;
+            return FillScalarProperties(deviceAPIPropertiesList);
         }
 
         ItemProperties ParseWMIData(ItemProperties inComing)
