@@ -42,6 +42,7 @@ namespace IXVEVO.Vision.HW.Cntrl.Video
     internal static class Error
     {
         const UInt32 FORMAT_MESSAGE_FROM_SYSTEM = 0x00001000;
+        const UInt32 FORMAT_MESSAGE_IGNORE_INSERTS = 0x00000200;
 
         [DllImport("Kernel32.dll", EntryPoint = "FormatMessage", SetLastError = true)]
         static extern UInt32 FormatMessage(UInt32 dwFlags,
@@ -71,7 +72,7 @@ namespace IXVEVO.Vision.HW.Cntrl.Video
         {
             System.Text.StringBuilder message = new System.Text.StringBuilder(string.Format("Code: {0}", errorCode));
             System.Text.StringBuilder lpMsgBuf = new System.Text.StringBuilder(512);
-            if (FormatMessage(FORMAT_MESSAGE_FROM_SYSTEM, IntPtr.Zero, (UInt32)errorCode, (UInt32)1033, lpMsgBuf, lpMsgBuf.Capacity, IntPtr.Zero) > 0)
+            if (FormatMessage(FORMAT_MESSAGE_FROM_SYSTEM | FORMAT_MESSAGE_IGNORE_INSERTS, IntPtr.Zero, (UInt32)errorCode, (UInt32)1033, lpMsgBuf, lpMsgBuf.Capacity, IntPtr.Zero) > 0)
             {
                 message.Append(", Message: ").Append(lpMsgBuf);
             }           
