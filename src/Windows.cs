@@ -55,24 +55,20 @@ namespace IXVEVO.Vision.HW.Cntrl.Video
 
         public static (string, Int32) GetMessageCode()
         {
-            Int32 errorCode = 0x00000000;
-            errorCode = Marshal.GetLastWin32Error();
+            Int32 errorCode = Marshal.GetLastWin32Error();
             return (GetMessage(errorCode), errorCode);
         }
 
         public static string GetMessage()
         {
-            Int32 errorCode = 0x00000000;
-            errorCode = Marshal.GetLastWin32Error();
-
-            return GetMessage(errorCode);
+            return GetMessage(Marshal.GetLastWin32Error());
         }
 
         public static string GetMessage(Int32 errorCode)
         {
             System.Text.StringBuilder message = new System.Text.StringBuilder(string.Format("Code: {0}", errorCode));
             System.Text.StringBuilder lpMsgBuf = new System.Text.StringBuilder(512);
-            if (FormatMessage(FORMAT_MESSAGE_FROM_SYSTEM | FORMAT_MESSAGE_IGNORE_INSERTS, IntPtr.Zero, (UInt32)errorCode, (UInt32)1033, lpMsgBuf, lpMsgBuf.Capacity, IntPtr.Zero) > 0)
+            if (FormatMessage(FORMAT_MESSAGE_FROM_SYSTEM | FORMAT_MESSAGE_IGNORE_INSERTS, IntPtr.Zero, (UInt32)errorCode, 1033, lpMsgBuf, lpMsgBuf.Capacity, IntPtr.Zero) > 0)
             {
                 message.Append(", Message: ").Append(lpMsgBuf);
             }           
