@@ -1,6 +1,5 @@
 using IXVEVO.Vision.Utils.Logging;
 using IXVEVO.Vision.HW.Cntrl;
-using IXVEVO.Vision.HW.Cntrl.Video;
 using IXVEVO.Vision.HW.PCim;
 using System;
 using System.Collections.Generic;
